@@ -250,8 +250,8 @@ namespace ModularDriverWizard
         #endregion
         private void UpdateStorageLocationPaths()
         {
-            tbNewKernelDriverName.Text = tbDirName.Text + "\\" + mtbFileNamePrefix.Text + ".inf";
-            tbNewKernelDriverX64Name.Text = tbDirName.Text + "\\" + mtbFileNamePrefix.Text + ".ini";
+            tbNewKernelDriverName.Text = tbDirName.Text + "\\" + mtbFileNamePrefix.Text + ".sys";
+            tbNewKernelDriverX64Name.Text = tbDirName.Text + "\\" + mtbFileNamePrefix.Text + "X64.sys";
         }
 
         private void mtbDeviceModelName_TextChanged(object sender, RoutedEventArgs e)
