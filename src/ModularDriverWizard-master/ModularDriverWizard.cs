@@ -357,7 +357,7 @@ namespace ModularDriverWizard
                 sw.WriteLine("; It is an INF file used to associate the kernel driver with a module or chassis.");
                 sw.WriteLine("; ");
                 sw.Close();
-                File.Delete(tbNewInfName.Text);
+                File.Delete(newInfFile);
             }
             catch (Exception e)
             {
@@ -490,7 +490,7 @@ namespace ModularDriverWizard
             }
             else if (m_StepOperation == StepOperation.AddStepBefore)
             {
-                alSteps.Insert(idxInLogicalView, newStep);
+                alSteps.Insert(Math.Max(idxInLogicalView, 0), newStep);
             }
             this.UpdateGridTextBlocks(steps);
         }
@@ -1607,6 +1607,7 @@ namespace ModularDriverWizard
             catch (Exception exc)
             {
                 MessageBox.Show(exc.Message);
+                e.Cancel = true;
             }
 
         }
@@ -1730,7 +1731,7 @@ namespace ModularDriverWizard
             {
                 this.lbInterruptDetectSequence.Items[i] = "Sequence " + i.ToString();
             }
-            if (this.lbInterruptDetectSequence.SelectedIndex > 0)
+            if (index > 0)
             {
                 this.lbInterruptDetectSequence.SelectedIndex = index - 1;
             }
@@ -2272,6 +2273,7 @@ namespace ModularDriverWizard
                 {
                     System.Windows.Forms.MessageBox.Show(String.Format("ModuleName \"{0}\" has illegal character: {1}", modelName, illegalChars[i]));
                     Repaint();
+                    parse.Dispose();
                     return false;
                 }
             }
@@ -2355,12 +2357,13 @@ namespace ModularDriverWizard
                             lines = line.Split(';');
                             for (int i = 0; i < lines.Length; i++)
                             {
-                                if (lines[i] != String.Empty)
+                                if (lines[i].Trim() != String.Empty)
                                 {
                                     lines[i] = lines[i].Trim(); // remove leading white space e.g. space after ";"
                                     s = new SequenceStep();
                                     if (StringToStep(lines[i], s, false) == false)
                                     {
+                                        parse.Dispose();
                                         return false;
                                     }
                                 }
@@ -2377,12 +2380,13 @@ namespace ModularDriverWizard
                                 lines = line.Split(';');
                                 for (int i = 0; i < lines.Length; i++)
                                 {
-                                    if (lines[i] != String.Empty)
+                                    if (lines[i].Trim() != String.Empty)
                                     {
                                         lines[i] = lines[i].Trim(); // remove leading white space e.g. space after ";"
                                         s = new SequenceStep();
                                         if (StringToStep(lines[i], s, false) == false)
                                         {
+                                            parse.Dispose();
                                             return false;
                                         }
                                         steps.ArrayList.Add(s);
@@ -2412,12 +2416,13 @@ namespace ModularDriverWizard
                             lines = line.Split(';');
                             for (int i = 0; i < lines.Length; i++)
                             {
-                                if (lines[i] != String.Empty)
+                                if (lines[i].Trim() != String.Empty)
                                 {
                                     lines[i] = lines[i].Trim(); // remove leading white space e.g. space after ";"
                                     s = new SequenceStep();
                                     if (StringToStep(lines[i], s, false) == false)
                                     {
+                                        parse.Dispose();
                                         return false;
                                     }
                                 }
@@ -2430,12 +2435,13 @@ namespace ModularDriverWizard
                             lines = line.Split(';');
                             for (int i = 0; i < lines.Length; i++)
                             {
-                                if (lines[i] != String.Empty)
+                                if (lines[i].Trim() != String.Empty)
                                 {
                                     lines[i] = lines[i].Trim(); // remove leading white space e.g. space after ";"
                                     s = new SequenceStep();
                                     if (StringToStep(lines[i], s, false) == false)
                                     {
+                                        parse.Dispose();
                                         return false;
                                     }
                                     steps.ArrayList.Add(s);
@@ -2460,12 +2466,13 @@ namespace ModularDriverWizard
                             lines = line.Split(';');
                             for (int i = 0; i < lines.Length; i++)
                             {
-                                if (lines[i] != String.Empty)
+                                if (lines[i].Trim() != String.Empty)
                                 {
                                     lines[i] = lines[i].Trim(); // remove leading white space e.g. space after ";"
                                     s = new SequenceStep();
                                     if (StringToStep(lines[i], s, false) == false)
                                     {
+                                        parse.Dispose();
                                         return false;
                                     }
                                 }
@@ -2478,12 +2485,13 @@ namespace ModularDriverWizard
                             lines = line.Split(';');
                             for (int i = 0; i < lines.Length; i++)
                             {
-                                if (lines[i] != String.Empty)
+                                if (lines[i].Trim() != String.Empty)
                                 {
                                     lines[i] = lines[i].Trim(); // remove leading white space e.g. space after ";"
                                     s = new SequenceStep();
                                     if (StringToStep(lines[i], s, false) == false)
                                     {
+                                        parse.Dispose();
                                         return false;
                                     }
                                     steps.ArrayList.Add(s);
@@ -2518,12 +2526,13 @@ namespace ModularDriverWizard
                         String[] lines = line.Split(';');
                         for (int i = 0; i < lines.Length; i++)
                         {
-                            if (lines[i] != String.Empty)
+                            if (lines[i].Trim() != String.Empty)
                             {
                                 lines[i] = lines[i].Trim(); // remove leading white space e.g. space after ";"
                                 SequenceStep ss = new SequenceStep();
                                 if (StringToStep(lines[i], ss, true) == false)
                                 {
+                                    parse.Dispose();
                                     return false;
                                 }
                                 steps.ArrayList.Add(ss);
@@ -2538,6 +2547,7 @@ namespace ModularDriverWizard
                     }
                 }
             }
+            parse.Dispose();
             return true;
         }
         private void Repaint()
