@@ -19,7 +19,7 @@ namespace ModularDriverWizard
 {
     public partial class Window1 : System.Windows.Window
     {
-        private TextBlock[,] tb = new TextBlock[8, 6];
+        private TextBlock[,] tb = new TextBlock[nRows, nColumns];
         private const int nRows = 8;
         private const int nDisplayRows = 7;
         private const int nColumns = 6;
