@@ -2670,7 +2670,7 @@ namespace ModularDriverWizard
         {
             SystemRebooter.RebootNow();
         }
-        private void EnableSpecificatiionOfMSI()
+        private void EnableSpecificationOfMSI()
         {
             if (cbNonDmaInterrupts.IsChecked == true || cbDmaInterrupts.IsChecked == true)
             {
@@ -2687,12 +2687,12 @@ namespace ModularDriverWizard
         }
         private void cbNonDmaInterrupts_Checked(object sender, RoutedEventArgs e)
         {
-            EnableSpecificatiionOfMSI();
+            EnableSpecificationOfMSI();
         }
 
         private void cbDmaInterrupts_Checked(object sender, RoutedEventArgs e)
         {
-            EnableSpecificatiionOfMSI();
+            EnableSpecificationOfMSI();
         }
     }
 }
