@@ -1034,8 +1034,8 @@ namespace ModularDriverWizard
                 {
                     //DriverVer = 09/06/2005,12.0.0.1
                     FileVersionInfo f = FileVersionInfo.GetVersionInfo(m_kernelDriverFile);
-                    string s3 = f.FileVersion;
-                    string driverVersion = s3.Substring((s3.IndexOf(':')+1));
+                    string fileVersion = f.FileVersion;
+                    string driverVersion = fileVersion.Substring((fileVersion.IndexOf(':')+1));
                     stringOut = string.Format("DriverVer = {0:d2}/{1:d2}/{2:d2},{3}",
                         DateTime.Today.Month,
                         DateTime.Today.Day,
