@@ -2645,11 +2645,9 @@ namespace ModularDriverWizard
                     return;
                 }
             }
-            int mJor = System.Environment.OSVersion.Version.Major;
-            if (mJor >= 6)
+            if (System.Environment.OSVersion.Version.Major >= 6)
             {
-                int vp = System.IntPtr.Size;
-                if (vp == 8)
+                if (System.IntPtr.Size == 8)
                 {
                     System.Windows.MessageBox.Show("Wizard can not install the driver. For this Operating System, you must have an Authenticode-signed package.");
                     Repaint();
